@@ -61,11 +61,10 @@ namespace Sage.PlatformServices
 				// an earlier one. Lines with other names are ignored.
 				while ((s = sr.ReadLine()) != null)
 				{
-					// Split always returns at least one element, so this length check never
-					// rejects a line. A listed name with no '=' makes sp[1] throw.
+					// A line with no '=' is no name pair, and the file is invalid.
 					string[] sp = s.Split('=');
 					//name pair
-					if (sp.Length <=0)
+					if (sp.Length < 2)
 					{
 						string error = string.Format("Invalid DKM file {0}.",args[0]);
 						ShowError(error);
